@@ -540,6 +540,11 @@ public class HolmesAI : MonoBehaviour
         // Targets a point at its own height so only yaw changes.
         transform.LookAt(new Vector3(player.position.x, transform.position.y, player.position.z));
 
+        if (holmesAudio != null)
+        {
+            holmesAudio.OnCatchPlayer();
+        }
+
         CatchSequence.Instance.StartCatchSequence();
     }
 

@@ -20,7 +20,7 @@ public class WorldItem : MonoBehaviour
         }
 
         // Key items are added only when the KeyItemUI callback fires, not at once.
-        if (item.itemType == ItemType.Key)
+        if (item.itemType == InventoryItem.ItemType.Key)
         {
             KeyItemUI.Instance.ShowKeyItem(item, () =>
             {
