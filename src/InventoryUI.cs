@@ -9,6 +9,10 @@ public class InventoryUI : MonoBehaviour
     public GameObject inventoryPanel;
     public KeyCode toggleKey = KeyCode.Tab;
 
+    /// <summary>
+    /// Built in Start under the panel, one per grid cell, row by row.
+    /// </summary>
+    [HideInInspector]
     public UnityEngine.UI.Image[] cellImages;
 
     void Start()

@@ -137,8 +137,11 @@ public class DoorRules : Scene
         h.hallDoor.Interact();
         h.hallDoor.HolmesOpenDoor();
         Run(1f);
+        Assert.True(h.hallDoor.isOpen);
         h.hallDoor.HolmesOpenDoor();
-        Run(7f);
+        Run(1f);
+        Assert.True(h.hallDoor.isOpen);
+        Run(6f);
         Assert.True(h.hallDoor.isOpen);
     }
 }
