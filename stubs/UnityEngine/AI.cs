@@ -13,7 +13,7 @@ namespace UnityEngine.AI
         public Vector3 velocity { get; private set; }
         public bool pathPending => false;
         public bool isOnNavMesh => true;
-        public Vector3 destination { get => hasPath ? target : transform.position; set => SetDestination(value); }
+        public Vector3 destination => hasPath ? target : transform.position;
 
         /// <summary>Distance left across the floor; 0 without a path.</summary>
         public float remainingDistance => hasPath ? Flat(target - transform.position).magnitude : 0f;

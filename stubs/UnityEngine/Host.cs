@@ -58,7 +58,6 @@ namespace UnityEngine
         public static void Press(KeyCode key) { Input.down.Add(key); Input.pressed.Add(key); }
         public static void Click() => Input.mouseDown = true;
         public static void SetMouse(float x, float y) { Input.mouseX = x; Input.mouseY = y; }
-        public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 
         /// <summary>
         /// One frame: Awake and Start, triggers, Update, coroutines, agents, OnGUI, destroys, then
