@@ -46,8 +46,6 @@ namespace UnityEngine
             LoadedScene = null;
             Time.Reset();
             Input.Reset();
-            Screen.width = 1920;
-            Screen.height = 1080;
             Cursor.lockState = CursorLockMode.None;
             Cursor.visible = true;
             Random.InitState(0);
@@ -312,8 +310,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1920;
-        public static int height { get; internal set; } = 1080;
+        public static int width { get; } = 1920;
+        public static int height { get; } = 1080;
     }
 
     public enum CursorLockMode
