@@ -94,8 +94,8 @@ public static class Program
         GameObject fadePanel = h.wakeFade.activeInHierarchy ? h.wakeFade : h.catchFade.activeInHierarchy ? h.catchFade : null;
         s.AppendLine($"fade: {(fadePanel != null ? fadePanel.GetComponent<CanvasGroup>().alpha : 0f):0.00}");
         s.AppendLine("inventory " + (h.inventoryPanel.activeInHierarchy ? "(open):" : "(closed):"));
-        int width = InventoryManager.Instance.gridWidth;
-        for (int row = 0; row < h.inventoryUI.cellImages.Length / width; row++)
+        int width = InventoryManager.Instance?.gridWidth ?? 1;
+        for (int row = 0; row < (h.inventoryUI.cellImages?.Length ?? 0) / width; row++)
             s.AppendLine("  " + string.Join(" | ", h.inventoryUI.cellImages.Skip(row * width).Take(width)
                 .Select(c => c.enabled && c.sprite != null ? c.sprite.name.PadRight(9) : ".".PadRight(9))));
         s.AppendLine(h.holmes.gameObject.activeSelf ? $"holmes: {h.holmes.currentState} at {h.holmes.transform.position}" : "holmes: gone");
