@@ -20,7 +20,7 @@ public class House
     public WorldItem key, document;
     public NPCDialogue npc;
     public BedInteract bed;
-    public RoomAmbience bedroom, hall, kitchen, study;
+    public RoomAmbience bedroom, hall, study;
     public WaterFloat paperBoat;
     public Renderer bedroomVolume;
     public InventoryUI inventoryUI;
@@ -185,7 +185,7 @@ public class House
         h.bedroom = h.Room("Bedroom", new Vector3(0f, 1.5f, 0f), new Vector3(10f, 3f, 10f), "", false);
         h.bedroomVolume = h.bedroom.GetComponent<Renderer>();
         h.hall = h.Room("Hall", new Vector3(10f, 1.5f, 0f), new Vector3(10f, 3f, 6f), "Search the house.", false);
-        h.kitchen = h.Room("Kitchen", new Vector3(10f, 1.5f, 8f), new Vector3(10f, 3f, 10f), "Someone is in the kitchen.", false);
+        h.Room("Kitchen", new Vector3(10f, 1.5f, 8f), new Vector3(10f, 3f, 10f), "Someone is in the kitchen.", false);
         h.study = h.Room("Study", new Vector3(20f, 1.5f, 0f), new Vector3(10f, 3f, 10f), "Go back to bed.", true);
         h.study.bedToActivate = h.bed;
         h.study.destroyAfterEnter = true;
