@@ -85,10 +85,10 @@ public class AmbientSoundManager : MonoBehaviour
                 atmosphereSource.Play();
 
                 yield return StartCoroutine(FadeAtmosphere(0f, targetVolume));
-                // Total audible time equals the clip length: fade-in plus this wait, with the
-                // fade-out overlapping the end. A track shorter than the fade time gives a
+                // Total audible time equals the clip length: fade-in, this wait, then the
+                // fade-out ending with the clip. A track shorter than both fades gives a
                 // negative wait, which returns at once.
-                yield return new WaitForSeconds(track.length - atmosphereFadeTime);
+                yield return new WaitForSeconds(track.length - 2f * atmosphereFadeTime);
                 yield return StartCoroutine(FadeAtmosphere(targetVolume, 0f));
 
                 float pause = Random.Range(atmosphereMinInterval, atmosphereMaxInterval);

@@ -69,6 +69,8 @@ public class DialogueManager : MonoBehaviour
     {
         // Ignored while a conversation is open, so a second NPC cannot replace the current lines.
         if (isDialogueActive) return;
+        // Cancels a fade-out still closing the last conversation, so it cannot close this one.
+        StopAllCoroutines();
 
         currentNPC = npc;
         isDialogueActive = true;

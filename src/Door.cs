@@ -140,7 +140,7 @@ public class Door : MonoBehaviour
 
     /// <summary>
     /// Opens, holds 4 seconds, then closes; it waits 2 more first if the pursuer is still within 2
-    /// units.
+    /// units. A door the player has closed or is swinging meanwhile is left as it is.
     /// </summary>
     IEnumerator HolmesDoorSequence()
     {
@@ -148,12 +148,12 @@ public class Door : MonoBehaviour
         yield return new WaitForSeconds(4f);
         if (Vector3.Distance(HolmesAI.Instance.transform.position, transform.position) > 2f)
         {
-            yield return StartCoroutine(AnimateDoor());
+            if (isOpen && !isAnimating) yield return StartCoroutine(AnimateDoor());
         }
         else
         {
             yield return new WaitForSeconds(2f);
-            yield return StartCoroutine(AnimateDoor());
+            if (isOpen && !isAnimating) yield return StartCoroutine(AnimateDoor());
         }
     }
 }

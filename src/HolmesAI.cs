@@ -64,12 +64,14 @@ public class HolmesAI : MonoBehaviour
     private float searchTimer;
     private Vector3 lastKnownPlayerPos;
     private int currentMemoryIndex = 0;
+    private int searchMemoryIndex;
     private Vector3 soundInvestigatePos;
     private bool isInvestigating;
     private float investigateTimer;
     private Vector3 playerVelocity;
     private Vector3 lastPlayerPos;
     private float interceptTimer;
+    private bool isIntercepting;
     private Door currentDoor;
     private bool isWaitingForDoor;
     private Vector3 lastHolmesPosition;
@@ -170,8 +172,8 @@ public class HolmesAI : MonoBehaviour
     }
 
     /// <summary>
-    /// Not cancelled on a state change, so after the wait it still resumes the agent and picks a
-    /// waypoint.
+    /// Not cancelled on a state change, so after the wait it still picks a waypoint; it resumes
+    /// the agent unless caught.
     /// </summary>
     IEnumerator WaitAtWaypoint()
     {
@@ -180,7 +182,7 @@ public class HolmesAI : MonoBehaviour
 
         yield return new WaitForSeconds(waypointWaitTime);
 
-        agent.isStopped = false;
+        if (currentState != HolmesState.Caught) agent.isStopped = false;
         isWaiting = false;
         GoToNextWaypoint();
     }
@@ -331,7 +333,7 @@ public class HolmesAI : MonoBehaviour
 
         // For a full buffer of 5 with currentMemoryIndex 2, (2 - 1 + 5) % 5 = 1, the slot written
         // last.
-        int lastIndex = (currentMemoryIndex - 1 + memorySize) % Mathf.Min(memorySize, playerMemory.Count);
+        int lastIndex = (currentMemoryIndex - 1 + playerMemory.Count) % playerMemory.Count;
         return playerMemory[lastIndex];
     }
 
@@ -341,6 +343,7 @@ public class HolmesAI : MonoBehaviour
         agent.speed = chaseSpeed;
         // Clears any halt left by a waypoint or door pause.
         agent.isStopped = false;
+        isIntercepting = false;
 
         if (holmesAudio != null)
         {
@@ -375,7 +378,7 @@ public class HolmesAI : MonoBehaviour
             chaseTimeoutTimer = 0f;
             lastKnownPlayerPos = player.position;
             AddToMemory(player.position);
-            agent.SetDestination(player.position);
+            if (!isIntercepting) agent.SetDestination(player.position);
         }
         else
         {
@@ -406,6 +409,7 @@ public class HolmesAI : MonoBehaviour
                 agent.speed = patrolSpeed;
                 // Giving up forgets all remembered positions.
                 playerMemory.Clear();
+                currentMemoryIndex = 0;
                 GoToNextWaypoint();
             }
         }
@@ -427,7 +431,8 @@ public class HolmesAI : MonoBehaviour
 
             // Heads for the prediction only if it is more than 20% closer than the player: with
             // the player 10 m away, under 8 m.
-            if (distanceToPredicted < distanceToPlayer * 0.8f)
+            isIntercepting = distanceToPredicted < distanceToPlayer * 0.8f;
+            if (isIntercepting)
             {
                 agent.SetDestination(hit.position);
             }
@@ -451,6 +456,7 @@ public class HolmesAI : MonoBehaviour
         agent.speed = patrolSpeed;
         searchTimer = searchTime;
         checkedRooms.Clear();
+        searchMemoryIndex = 0;
 
         agent.SetDestination(GetBestMemoryPosition());
     }
@@ -466,17 +472,18 @@ public class HolmesAI : MonoBehaviour
             currentState = HolmesState.Patrolling;
             agent.speed = patrolSpeed;
             playerMemory.Clear();
+            currentMemoryIndex = 0;
             GoToNextWaypoint();
             return;
         }
 
         if (agent.remainingDistance <= waypointReachedDistance && !agent.pathPending)
         {
-            if (playerMemory.Count > 0 && currentMemoryIndex < playerMemory.Count)
+            if (playerMemory.Count > 0 && searchMemoryIndex < playerMemory.Count)
             {
-                // Uses currentMemoryIndex as a read cursor, the same index AddToMemory writes at.
-                agent.SetDestination(playerMemory[currentMemoryIndex]);
-                currentMemoryIndex = (currentMemoryIndex + 1) % playerMemory.Count;
+                // Visits each remembered position once, on its own read cursor, then the rooms.
+                agent.SetDestination(playerMemory[searchMemoryIndex]);
+                searchMemoryIndex++;
             }
             else
             {
@@ -594,7 +601,7 @@ public class HolmesAI : MonoBehaviour
 
         // A point 2 m past the door's center, on the far side from HolmesAI.
         Vector3 throughDoor = door.transform.position + (door.transform.position - transform.position).normalized * 2f;
-        agent.isStopped = false;
+        if (currentState != HolmesState.Caught) agent.isStopped = false;
         agent.SetDestination(throughDoor);
 
         float timeout = 0f;
@@ -648,6 +655,10 @@ public class HolmesAI : MonoBehaviour
 
     public void DeactivateHolmes()
     {
+        // Hiding ends a waypoint or door pause mid-wait, so its hold is released here.
+        isWaiting = false;
+        isWaitingForDoor = false;
+        GetComponent<NavMeshAgent>().isStopped = false;
         gameObject.SetActive(false);
     }
 }

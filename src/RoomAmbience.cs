@@ -69,21 +69,20 @@ public class RoomAmbience : MonoBehaviour
         }
         currentRoom = this;
 
-        // The bed unlock and self-destroy below only run when at least one enter sound is set.
         if (roomEnterSounds != null && roomEnterSounds.Length > 0)
         {
             AudioClip enterSound = roomEnterSounds[Random.Range(0, roomEnterSounds.Length)];
             AmbientSoundManager.Instance.PlaySoundAtPosition(enterSound, other.transform.position, 0.5f);
-            if (bedToActivate != null)
-            {
-                bedToActivate.gameObject.GetComponent<Collider>().enabled = true;
-                //get next scene name and apply to bedToActivate
-                if (bedNextSceneName != "") bedToActivate.nextSceneName = bedNextSceneName;
-            }
-            if (destroyAfterEnter)
-            {
-                Destroy(gameObject);
-            }
+        }
+        if (bedToActivate != null)
+        {
+            bedToActivate.gameObject.GetComponent<Collider>().enabled = true;
+            //get next scene name and apply to bedToActivate
+            if (bedNextSceneName != "") bedToActivate.nextSceneName = bedNextSceneName;
+        }
+        if (destroyAfterEnter)
+        {
+            Destroy(gameObject);
         }
 
         // Fade in room ambience

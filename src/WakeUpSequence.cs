@@ -103,13 +103,14 @@ public class WakeUpSequence : MonoBehaviour
         }
 
         // Fade heartbeat up
-        StartCoroutine(FadeAudio(heartbeatSource, 0f, 0.5f, heartbeatFadeTime));
+        Coroutine heartbeatUp = StartCoroutine(FadeAudio(heartbeatSource, 0f, 0.5f, heartbeatFadeTime));
 
         // Wait for scream to finish
         yield return new WaitForSeconds(screamSound != null ? screamSound.length : 2f);
 
-        // Fade heartbeat out
-        yield return StartCoroutine(FadeAudio(heartbeatSource, 0.5f, 0f, heartbeatFadeTime));
+        // Fade heartbeat out, from wherever a fade-up cut short by a short scream has reached
+        StopCoroutine(heartbeatUp);
+        yield return StartCoroutine(FadeAudio(heartbeatSource, heartbeatSource.volume, 0f, heartbeatFadeTime));
         // Stopped after the fade so the looping clip does not keep playing at zero volume.
         heartbeatSource.Stop();
 
@@ -135,6 +136,7 @@ public class WakeUpSequence : MonoBehaviour
 
     IEnumerator FadeScreen(float startAlpha, float targetAlpha, float duration)
     {
+        if (fadePanel == null) yield break;
         var cg = fadePanel.GetComponent<CanvasGroup>();
         if (cg == null) cg = fadePanel.AddComponent<CanvasGroup>();
 

@@ -239,6 +239,8 @@ public class JobTests : Scene
         var atmosphere = Object.FindObjectOfType<AmbientSoundManager>().GetComponent<AudioSource>();
         Assert.True(atmosphere.isPlaying);
         Assert.InRange(atmosphere.volume, 0.1f, 0.3f);
+        while (atmosphere.isPlaying) Run(Program.Frame);
+        Assert.True(atmosphere.volume < 0.02f);
         Run(40f);
         Assert.True(Host.Sounds.Count(s => s.StartsWith("atmosphere")) >= 2);
         Assert.Contains(Host.Sounds, s => s == "floor creak" || s == "distant footsteps" || s == "wind gust" || s == "piano note");
@@ -292,11 +294,13 @@ public class JobTests : Scene
         Place(new Vector3(10f, 0f, 2f), 270f, new Vector3(7f, 1f, 2f));
         Assert.Equal(HolmesAI.HolmesState.Chasing, Holmes.currentState);
         P.position = new Vector3(2f, 1f, 2f);
-        Run(1.5f);
+        Run(0.7f);
         Assert.Equal(HolmesAI.HolmesState.Searching, Holmes.currentState);
         Assert.True(Holmes.transform.position.x < 8.1f);
         Assert.Contains("holmes: where are you", Host.Sounds);
-        Run(9.5f);
+        Run(1f);
+        Assert.Equal(Holmes.waypoints[2].position, Holmes.GetComponent<NavMeshAgent>().destination);
+        Run(9.3f);
         Assert.Equal(HolmesAI.HolmesState.Patrolling, Holmes.currentState);
     }
 
@@ -342,6 +346,12 @@ public class JobTests : Scene
         Run(1f);
         Assert.Equal(HolmesAI.HolmesState.Patrolling, Holmes.currentState);
         Assert.NotEqual(at, Holmes.transform.position);
+        var agent = Holmes.GetComponent<NavMeshAgent>();
+        for (int i = 0; i < 1800 && !agent.isStopped; i++) Run(Program.Frame);
+        Holmes.DeactivateHolmes();
+        Holmes.ActivateHolmes();
+        Run(3f);
+        Assert.False(agent.isStopped);
     }
 
     [Fact]

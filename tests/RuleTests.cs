@@ -101,6 +101,19 @@ public class PursuerRules : Scene
     }
 
     [Fact]
+    public void LostPlayerIsSoughtWhereLastSeen()
+    {
+        Place(new Vector3(10f, 0f, 2f), 270f, new Vector3(7f, 1f, 2f));
+        P.position = new Vector3(7f, 1f, 1f);
+        Run(Program.Frame);
+        P.position = new Vector3(7f, 1f, 0f);
+        Run(Program.Frame);
+        P.position = new Vector3(2f, 1f, 2f);
+        Run(Program.Frame);
+        Assert.Equal(new Vector3(7f, 1f, 0f), Holmes.GetComponent<UnityEngine.AI.NavMeshAgent>().destination);
+    }
+
+    [Fact]
     public void WithoutCatchSequenceItKeepsChasingAndLogs()
     {
         Run(Program.Frame);
@@ -143,6 +156,37 @@ public class DoorRules : Scene
         Assert.True(h.hallDoor.isOpen);
         Run(6f);
         Assert.True(h.hallDoor.isOpen);
+    }
+
+    [Fact]
+    public void DoorClosedDuringThePursuersHoldStaysClosed()
+    {
+        Holmes.DeactivateHolmes();
+        Run(Program.Frame);
+        h.hallDoor.HolmesOpenDoor();
+        Run(1f);
+        h.hallDoor.Interact();
+        Run(6f);
+        Assert.False(h.hallDoor.isOpen);
+        h.hallDoor.HolmesOpenDoor();
+        Run(4.3f);
+        h.hallDoor.Interact();
+        Run(3f);
+        Assert.False(h.hallDoor.isOpen);
+        Assert.Equal(0f, h.hallDoor.transform.eulerAngles.y, 1);
+    }
+}
+
+public class WakeUpRules : Scene
+{
+    [Fact]
+    public void WithoutAFadePanelControlStillComesBack()
+    {
+        Object.FindObjectOfType<WakeUpSequence>().fadePanel = null;
+        Run(7.5f);
+        Assert.Empty(Host.Errors);
+        Assert.True(h.player.GetComponent<PlayerMovement>().enabled);
+        Assert.Equal("Something is wrong. Find out what happened.", h.objective.text);
     }
 }
 
