@@ -97,10 +97,10 @@ public class CatchSequence : MonoBehaviour
             }
 
             // Pitches the camera's parent, not the camera, 10 degrees upward toward HolmesAI.
-            Transform cameraTransform = player.GetComponentInChildren<Camera>().transform.parent;
-            if (cameraTransform != null)
+            Transform cameraHolder = player.GetComponentInChildren<Camera>().transform.parent;
+            if (cameraHolder != null)
             {
-                cameraTransform.localRotation = Quaternion.Euler(-10f, 0f, 0f);
+                cameraHolder.localRotation = Quaternion.Euler(-10f, 0f, 0f);
             }
         }
 
