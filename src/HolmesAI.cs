@@ -560,9 +560,9 @@ public class HolmesAI : MonoBehaviour
         if (isWaitingForDoor) return;
 
         // A Door component must sit on the same object as the collider hit.
-        Collider[] doors = Physics.OverlapSphere(transform.position, doorCheckDistance);
+        Collider[] nearbyColliders = Physics.OverlapSphere(transform.position, doorCheckDistance);
 
-        foreach (Collider col in doors)
+        foreach (Collider col in nearbyColliders)
         {
             Door door = col.GetComponent<Door>();
             if (door != null && !door.isLocked && !door.isOpen && !door.isAnimating)
