@@ -30,7 +30,7 @@ public class CrouchSystem : MonoBehaviour
         controller.height = standingHeight;
         // Center stays at the origin, so height changes shrink both the top and bottom of the
         // capsule.
-        controller.center = new Vector3(0, 0, 0);
+        controller.center = Vector3.zero;
     }
 
     void Update()
@@ -62,7 +62,7 @@ public class CrouchSystem : MonoBehaviour
     {
         currentHeight = Mathf.Lerp(currentHeight, targetHeight, Time.deltaTime * crouchSpeed);
         controller.height = currentHeight;
-        controller.center = new Vector3(0, 0, 0);
+        controller.center = Vector3.zero;
 
         // 0 when fully crouched, 1 when standing: at height 1.5 with defaults this is 0.5, giving
         // camera Y 0.4. Equal standing and crouch heights divide by zero.

@@ -20,7 +20,7 @@ public class FPSDisplay : MonoBehaviour
         Rect rect = new Rect(0, 0, w, h * 2 / 100);
         style.alignment = TextAnchor.UpperLeft;
         style.fontSize = h * 2 / 100;
-        style.normal.textColor = new Color(1f, 1f, 1f, 1f);
+        style.normal.textColor = Color.white;
 
         float msec = deltaTime * 1000.0f;
         float fps = 1.0f / deltaTime;
